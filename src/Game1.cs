@@ -146,9 +146,8 @@ namespace SpaceBattler
 
 
 
-        protected override void LoadGraphicsContent(bool loadAllContent)
+        protected override void LoadContent()
         {
-            if (loadAllContent)
             {
                 player.Texture = content.Load<Texture2D>("Textures\\Player");
                 target.Texture = content.Load<Texture2D>("Textures\\Target");
@@ -167,9 +166,8 @@ namespace SpaceBattler
             }
         }
 
-        protected override void UnloadGraphicsContent(bool unloadAllContent)
+        protected override void UnloadContent()
         {
-            if (unloadAllContent)
             {
                 content.Unload();
             }
