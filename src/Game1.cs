@@ -34,6 +34,7 @@ namespace SpaceBattler
         const int BASE_TARGET_SPEED = 3;
         float bombradius;
         bool bombing;
+        bool bombheld; // the bomb button was down last frame
         int bombnumber;
         int GAMETIMER;
         const int Itemnum = 120;
@@ -235,6 +236,7 @@ namespace SpaceBattler
                     mouselistener = false;
                     BeginGame();
                 }
+            audioEngine.Update();
             base.Update(gameTime);
         }
 
@@ -433,11 +435,11 @@ namespace SpaceBattler
 
 
 
-            if (Mouse.GetState().RightButton == ButtonState.Pressed ||
-                currentState.Buttons.B == ButtonState.Pressed)
+            bool bombbutton = Mouse.GetState().RightButton == ButtonState.Pressed ||
+                currentState.Buttons.B == ButtonState.Pressed;
+            if (bombbutton && !bombheld)
             {
-                // Bombs are spent one per press, and only while any remain; holding the button
-                // re-arms the explosion from the ship every frame.
+                // Bombs are spent one per press, and only while any remain.
                 if (bombnumber > 0)
                 {
                     missle = soundBank.GetCue("Missle");
@@ -447,6 +449,7 @@ namespace SpaceBattler
                     Bomb.Position = new Point(player.Position.X, player.Position.Y);
                 }
             }
+            bombheld = bombbutton;
         }
         void ResetTarget()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
@@ -109,6 +110,10 @@ namespace SpaceBattler.Tests
 
             game.RunOneFrame();
             Assert.Equal(new Point(200, 432), shot.Position);
+
+            Thread.Sleep(300); // the 0.1-second Shoot wave ends, and the next frame clears its cue
+            game.RunOneFrame();
+            Assert.True(game.Get<Cue>("fire").IsStopped);
         });
 
         [Fact]
@@ -187,9 +192,9 @@ namespace SpaceBattler.Tests
             game.Call("BeginGame");
             Mouse.SetPosition(300, 100);
 
-            Play.HoldMouse(3, game.RunOneFrame);
+            Play.HoldMouse(3, () => { game.RunOneFrame(); game.RunOneFrame(); });
             Assert.True(game.Get<bool>("bombing"));
-            Assert.Equal(1, game.Get<int>("bombnumber"));
+            Assert.Equal(1, game.Get<int>("bombnumber")); // one bomb a press, however long it is held
             Assert.Equal(new Point(300, 464), game.Get<GameItem>("Bomb").Position);
             Assert.True(game.Get<Cue>("missle").IsPlaying);
 
@@ -207,8 +212,11 @@ namespace SpaceBattler.Tests
             game.Call("CheckFire");
             Assert.False(game.Get<bool>("bombing"));
             Assert.Equal(0, game.Get<int>("bombnumber"));
+            game.Set("currentState", Pad(0)); // released, so the next press counts
+            game.Call("CheckFire");
 
             game.Set("bombnumber", 1);
+            game.Set("currentState", Pad(0, Buttons.B));
             game.Call("CheckFire");
             Assert.True(game.Get<bool>("bombing"));
             Assert.Equal(0, game.Get<int>("bombnumber"));
