@@ -128,9 +128,9 @@ namespace SpaceBattler
 
             // The audio engine, wave bank and sound bank must be created in this order; cues are
             // looked up by name in the sound bank.
-            audioEngine = new AudioEngine("Audio\\\\Sounds.xgs");
-            waveBank = new WaveBank(audioEngine, "Audio\\\\Wave Bank.xwb");
-            soundBank = new SoundBank(audioEngine, "Audio\\\\Sound Bank.xsb");
+            audioEngine = new AudioEngine("Audio\\Sounds.xgs");
+            waveBank = new WaveBank(audioEngine, "Audio\\Wave Bank.xwb");
+            soundBank = new SoundBank(audioEngine, "Audio\\Sound Bank.xsb");
             boom = soundBank.GetCue("Explosion");
             fire = soundBank.GetCue("Shoot");
             hit = soundBank.GetCue("Hit");
