@@ -149,29 +149,25 @@ namespace SpaceBattler
 
         protected override void LoadContent()
         {
-            {
-                player.Texture = content.Load<Texture2D>("Textures\\Player");
-                target.Texture = content.Load<Texture2D>("Textures\\Target");
-                projectile.Texture = content.Load<Texture2D>("Textures\\Projectile");
+            player.Texture = content.Load<Texture2D>("Textures\\Player");
+            target.Texture = content.Load<Texture2D>("Textures\\Target");
+            projectile.Texture = content.Load<Texture2D>("Textures\\Projectile");
 
-                titleScreen.Texture = content.Load<Texture2D>("Textures\\TitleScreen");
-                winScreen.Texture = content.Load<Texture2D>("Textures\\WIN");
-                loseScreen.Texture = content.Load<Texture2D>("Textures\\Lose");
-                livesDisplay.Texture = content.Load<Texture2D>("Textures\\Lives");
-                Bomb.Texture = content.Load<Texture2D>("Textures\\Explode");
-                backtext = content.Load<Texture2D>("Textures\\Background");
-                for (int starnumber = 0; starnumber < Itemnum; starnumber++)
-                {
-                    spacecrap[starnumber].Texture = content.Load<Texture2D>("Textures\\Starline");
-                }
+            titleScreen.Texture = content.Load<Texture2D>("Textures\\TitleScreen");
+            winScreen.Texture = content.Load<Texture2D>("Textures\\WIN");
+            loseScreen.Texture = content.Load<Texture2D>("Textures\\Lose");
+            livesDisplay.Texture = content.Load<Texture2D>("Textures\\Lives");
+            Bomb.Texture = content.Load<Texture2D>("Textures\\Explode");
+            backtext = content.Load<Texture2D>("Textures\\Background");
+            for (int starnumber = 0; starnumber < Itemnum; starnumber++)
+            {
+                spacecrap[starnumber].Texture = content.Load<Texture2D>("Textures\\Starline");
             }
         }
 
         protected override void UnloadContent()
         {
-            {
-                content.Unload();
-            }
+            content.Unload();
         }
 
 
