@@ -321,8 +321,8 @@ namespace SpaceBattler
         void KillPlayer()
         {
             lives -= 1;
-            // Three lives remain after the first death, so values are 85, 170 and 255; the ship
-            // fades from black toward white as lives run out.
+            // Two, one and no lives left give 85, 170 and 255: the ship turns dark grey, then
+            // lightens toward white as lives run out.
             coloramount = Convert.ToByte(255 - (85 * lives));
             player.DrawingColor = new Color(coloramount, coloramount, coloramount);
             UpdateLivesDisplay();
@@ -454,8 +454,8 @@ namespace SpaceBattler
             if (random.Next(2) == 1)
                 velX *= -1;
 
-            // Five hits darken it to white in steps of 51; a sixth contact with no life left
-            // destroys it.
+            // Five hits lighten it from black to white in steps of 51; a sixth contact with no
+            // life left destroys it.
             TargetLife = 5;
 
             target.DrawingColor = Color.Black;
